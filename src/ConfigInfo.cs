@@ -53,8 +53,8 @@ namespace BaliciListy
         private static ConfigInfo Load()
         {
             //Prepare the path to the configuration file.
-            string codeBase = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            // CYBEREL.config must sit in the assembly's folder. A missing file throws here.
+            string codeBase = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
+            // BHIT.config must sit in the assembly's folder. A missing file throws here.
             Stream str = new FileStream(codeBase + @"\BHIT.config", FileMode.Open);
             //Deserialize the configuration from XML
             XmlSerializer formatter = new XmlSerializer(typeof(ConfigInfo));

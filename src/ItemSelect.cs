@@ -256,7 +256,7 @@ namespace BaliciListy
         }
 
         /// <summary>
-        /// Opens the first item whose vEAN exactly equals the scanned code. An empty code or no
+        /// Opens the first item whose vVPrEAN exactly equals the scanned code. An empty code or no
         /// match does nothing, and the grid is not reloaded afterwards.
         /// </summary>
         private void barcodeReaded(string code)
@@ -265,7 +265,7 @@ namespace BaliciListy
             {
                 foreach (DataRow row in _balListPol.Rows)
                 {
-                    if (row["vEAN"].ToString().Equals(code))
+                    if (row["vVPrEAN"].ToString().Equals(code))
                     {
                         ItemEdit itemEdit = new ItemEdit(_user, row);
                         itemEdit.ShowDialog();

@@ -96,9 +96,11 @@ namespace BaliciListy
             this.Controls.Add(this.objDataGrid);
             this.Controls.Add(this.titleLabel);
             this.FormBorderStyle = FormBorderStyle.None;
+            this.KeyPreview = true;
             this.Name = "ObjSelect";
             this.Text = "ObjSelect";
             this.Load += new System.EventHandler(this.ObjSelect_Load);
+            this.KeyDown += new KeyEventHandler(this.BalListEdit_KeyDown);
             this.ResumeLayout(false);
         }
         #endregion
