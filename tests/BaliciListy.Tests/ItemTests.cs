@@ -149,14 +149,25 @@ namespace BaliciListy.Tests
             }
         }
 
-        [Fact]
-        public void ItemEditSavesTheItemAndTheListShowsItOnReload()
+        /// <summary>
+        /// A list with one item of boxes 1-3 (36 pieces) of an order line of 100, of which another
+        /// list holds 24: 76 are free for the item.
+        /// </summary>
+        private static DataRow ListOfAnItemWith76Free(out string ean)
         {
             string order = Ui.Unique("D");
-            string ean = Ui.Order(order, 100);
+            ean = Ui.Order(order, 100);
             DataRow list = Ui.List(order);
             Ui.Item(list, ean, 1, 3);
             Ui.Item(Ui.List(order), ean, 1, 2);
+            return list;
+        }
+
+        [Fact]
+        public void ItemEditSavesTheItemAndTheListShowsItOnReload()
+        {
+            string ean;
+            DataRow list = ListOfAnItemWith76Free(out ean);
             using (Ui ui = new Ui())
             {
                 Form form = ui.Show(new ItemSelect(Ui.User, list));
@@ -179,11 +190,8 @@ namespace BaliciListy.Tests
         [Fact]
         public void ItemEditRefusesATotalAboveThePiecesFree()
         {
-            string order = Ui.Unique("D");
-            string ean = Ui.Order(order, 100);
-            DataRow list = Ui.List(order);
-            Ui.Item(list, ean, 1, 3);
-            Ui.Item(Ui.List(order), ean, 1, 2);
+            string ean;
+            DataRow list = ListOfAnItemWith76Free(out ean);
             using (Ui ui = new Ui())
             {
                 Form form = ui.Show(new ItemSelect(Ui.User, list));
