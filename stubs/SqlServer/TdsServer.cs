@@ -51,16 +51,16 @@ namespace SqlServerStandIn
                     BinaryWriter w = new BinaryWriter(new MemoryStream(), Encoding.Unicode);
                     if (type == 0x12) PreLogin(w);
                     else if (type == 0x10) Login(w, BitConverter.ToInt32(message, 8));
-                    else if (type == 0x01) Run(w, Encoding.Unicode.GetString(message, AllHeaders(message), message.Length - AllHeaders(message)), new Dictionary<string, object>(), false);
-                    else if (type == 0x03) Rpc(w, new BinaryReader(new MemoryStream(message, AllHeaders(message), message.Length - AllHeaders(message)), Encoding.Unicode));
+                    else if (type == 0x01 || type == 0x03)
+                    {
+                        // A batch and a call start with ALL_HEADERS, whose first 4 bytes are its length.
+                        int headers = BitConverter.ToInt32(message, 0);
+                        if (type == 0x01) Run(w, Encoding.Unicode.GetString(message, headers, message.Length - headers), new Dictionary<string, object>(), false);
+                        else Rpc(w, new BinaryReader(new MemoryStream(message, headers, message.Length - headers), Encoding.Unicode));
+                    }
                     Send(stream, ((MemoryStream)w.BaseStream).ToArray());
                 }
             }
-        }
-
-        private static int AllHeaders(byte[] message)
-        {
-            return BitConverter.ToInt32(message, 0);
         }
 
         private static byte[] ReadMessage(Stream stream, out byte type)
