@@ -113,7 +113,7 @@ namespace BaliciListy
                     }
                     SqlHelper.updateQuery("UPDATE VTbBalListy SET VTbBalListy.Cislo = '" + sqlText(cisloLabel.Text) +
                         "', VTbBalListy.VPrListNazev = " + (string.IsNullOrEmpty(nazevTextBox.Text) ? "NULL" : "'" + sqlText(nazevTextBox.Text) + "'") +
-                                        ", VTbBalListy.VPrDatum = '" + datum.Date.ToString(new CultureInfo("en-US")) + "', VTbBalListy.VPrCisloOBJ = '" + sqlText(objTextBox.Text) + "'" +
+                                        ", VTbBalListy.VPrDatum = '" + datum.Date.ToString("s", CultureInfo.InvariantCulture) + "', VTbBalListy.VPrCisloOBJ = '" + sqlText(objTextBox.Text) + "'" +
                                         ", VTbBalListy.VPrCena = (CASE WHEN OBJ.RefCM is Null OR OBJ.RefCM = 0 THEN OBJ.KcCelkem ELSE OBJ.CmCelkem END), \r\n" +
                                         @"                                        VPrMena = (CASE WHEN OBJ.RefCM is Null OR OBJ.RefCM = 0 THEN 'CZK' ELSE sCMeny.IDS END), 
                                         VPrFirma = OBJ.Firma, VPrEmail = OBJ.Email, VPrFax = OBJ.Fax, 
@@ -136,11 +136,14 @@ namespace BaliciListy
             {
                 try
                 {
+                    // The number is read again here, so a list saved meanwhile from another form
+                    // does not leave this one with the same number.
+                    cisloLabel.Text = getCislo();
                     SqlHelper.updateQuery(@"INSERT INTO VTbBalListy (Cislo, VPrListNazev, VPrDatum, 
                                         VPrCisloOBJ, VPrCena, VPrMena, VPrFirma, VPrEmail, 
                                         VPrFax, VPrJmeno, VPrOBJDatum, VPrObec, VPrPSC, VPrTel, 
                                         VPrUlice, VPrUtvar, VPrRefOBJ, RefVPrVytvoril, VPrDatumZmeny)
-                                        SELECT '" + sqlText(cisloLabel.Text) + "', " + (string.IsNullOrEmpty(nazevTextBox.Text) ? "NULL" : "'" + sqlText(nazevTextBox.Text) + "'") + ", '" + datum.Date.ToString(new CultureInfo("en-US")) + @"', '" + sqlText(objTextBox.Text) + @"', (CASE WHEN OBJ.RefCM is Null OR OBJ.RefCM = 0 THEN KcCelkem ELSE CmCelkem END), 
+                                        SELECT '" + sqlText(cisloLabel.Text) + "', " + (string.IsNullOrEmpty(nazevTextBox.Text) ? "NULL" : "'" + sqlText(nazevTextBox.Text) + "'") + ", '" + datum.Date.ToString("s", CultureInfo.InvariantCulture) + @"', '" + sqlText(objTextBox.Text) + @"', (CASE WHEN OBJ.RefCM is Null OR OBJ.RefCM = 0 THEN KcCelkem ELSE CmCelkem END), 
                                         (CASE WHEN OBJ.RefCM is Null OR OBJ.RefCM = 0 THEN 'CZK' ELSE sCMeny.IDS END), OBJ.Firma, OBJ.Email,
                                         OBJ.Fax, OBJ.Jmeno, OBJ.Datum, OBJ.Obec, OBJ.PSC, OBJ.Tel, OBJ.Ulice, OBJ.Utvar, OBJ.ID, " + _user.Id + @", GETDATE() FROM OBJ LEFT JOIN sCMeny ON sCMeny.ID = OBJ.RefCM WHERE OBJ.Cislo = '" + sqlText(objTextBox.Text) + "'"); 
 
@@ -155,6 +158,7 @@ namespace BaliciListy
 
                     var itemNew = new ItemNew(_user, dataTable.Rows[0]);
                     itemNew.ShowDialog();
+                    itemNew.Dispose();
 
                     Close();
                     
@@ -179,6 +183,7 @@ namespace BaliciListy
 
             objSelect.ShowDialog();
             objTextBox.Text = objSelect.cisloObj;
+            objSelect.Dispose();
             saveBtn.Focus();
         }
 

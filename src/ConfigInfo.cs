@@ -55,10 +55,12 @@ namespace BaliciListy
             //Prepare the path to the configuration file.
             string codeBase = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             // BHIT.config must sit in the assembly's folder. A missing file throws here.
-            Stream str = new FileStream(codeBase + @"\BHIT.config", FileMode.Open);
-            //Deserialize the configuration from XML
-            XmlSerializer formatter = new XmlSerializer(typeof(ConfigInfo));
-            return (ConfigInfo)formatter.Deserialize(str);
+            using (Stream str = new FileStream(codeBase + @"\BHIT.config", FileMode.Open))
+            {
+                //Deserialize the configuration from XML
+                XmlSerializer formatter = new XmlSerializer(typeof(ConfigInfo));
+                return (ConfigInfo)formatter.Deserialize(str);
+            }
         }
 
         /// <summary>
@@ -70,9 +72,7 @@ namespace BaliciListy
             // Loaded once per process, so edits to the file apply only after a restart.
             if (_configInfo == null)
             {
-                _configInfo = new ConfigInfo();
-                // If Load throws, _configInfo keeps the empty instance. Later calls then return
-                // empty settings instead of retrying.
+                // If Load throws, _configInfo stays null, so the next call tries again.
                 _configInfo = ConfigInfo.Load();
             }
             return _configInfo;

@@ -391,7 +391,8 @@ namespace BaliciListy
                 MessageBox.Show("Musíte vybrat typ položky!", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.typComboBox.Focus();
             }
-            else if (Convert.ToInt32(this.boxOdTextBox.Text) < 0 || Convert.ToInt32(this.boxDoTextBox.Text) < 0)
+            else if (String.IsNullOrEmpty(this.boxOdTextBox.Text) || String.IsNullOrEmpty(this.boxDoTextBox.Text) ||
+                     Convert.ToInt32(this.boxOdTextBox.Text) < 0 || Convert.ToInt32(this.boxDoTextBox.Text) < 0)
             {
                 MessageBox.Show("Číslo boxu musí být kladné číslo!", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.boxOdTextBox.Focus();
@@ -403,7 +404,7 @@ namespace BaliciListy
                 this.boxDoTextBox.Focus();
                 this.boxDoTextBox.SelectAll();
             }
-            else if (Convert.ToInt32(this.ksKartTextBox.Text) <= 0)
+            else if (String.IsNullOrEmpty(this.ksKartTextBox.Text) || Convert.ToInt32(this.ksKartTextBox.Text) <= 0)
             {
                 MessageBox.Show("Počet kusů na karton musí být větší než 0!", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.ksKartTextBox.Focus();

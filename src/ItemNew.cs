@@ -413,8 +413,7 @@ namespace BaliciListy
         }
 
         /// <summary>
-        /// Totals are recomputed only here, and only key-up calls this. Setting a box's Text in
-        /// code leaves the totals labels unchanged until the next key is released.
+        /// Totals are recomputed only here, on key-up and after a scan fills the fields in code.
         /// </summary>
         private void recalc()
         {
@@ -458,7 +457,8 @@ namespace BaliciListy
                 MessageBox.Show("Musíte vybrat typ položky!", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.typComboBox.Focus();
             }
-            else if (Convert.ToInt32(this.boxOdTextBox.Text) < 0 || Convert.ToInt32(this.boxDoTextBox.Text) < 0)
+            else if (String.IsNullOrEmpty(this.boxOdTextBox.Text) || String.IsNullOrEmpty(this.boxDoTextBox.Text) ||
+                     Convert.ToInt32(this.boxOdTextBox.Text) < 0 || Convert.ToInt32(this.boxDoTextBox.Text) < 0)
             {
                 MessageBox.Show("Číslo boxu musí být kladné číslo!", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.boxOdTextBox.Focus();
@@ -470,7 +470,7 @@ namespace BaliciListy
                 this.boxDoTextBox.Focus();
                 this.boxDoTextBox.SelectAll();
             }
-            else if (Convert.ToInt32(this.ksKartTextBox.Text) <= 0)
+            else if (String.IsNullOrEmpty(this.ksKartTextBox.Text) || Convert.ToInt32(this.ksKartTextBox.Text) <= 0)
             {
                 MessageBox.Show("Počet kusů na karton musí být větší než 0!", "Chyba", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.ksKartTextBox.Focus();
@@ -500,7 +500,7 @@ namespace BaliciListy
                                                     ", " + Convert.ToInt32(this.ksKartTextBox.Text).ToString() + ", " + Convert.ToInt32(this.kartonuCelkemLabel.Text).ToString() + ", " + Convert.ToInt32(this.ksCelkemLabel.Text).ToString() +
                                                     ", " + Convert.ToInt32(this.typComboBox.SelectedValue) + ", OBJpol.Pozn, " + this._refOBJpol +
                                                     ", OBJpol.MJ, OBJpol.MJKoef FROM OBJpol INNER JOIN SKz ON OBJpol.RefSkz = SKz.ID WHERE OBJpol.ID = " +
-                                                    "(SELECT TOP(1) ID FROM OBJpol WHERE OBJpol.RefAg=" + Convert.ToInt32(this._balList["vVPrRefOBJ"]) + " AND OBJpol.RefSkz=" + this._skz + ")");
+                                                    this._refOBJpol);
 
                     // The list header's editor and change time are touched only after the item row
                     // has been inserted.
@@ -608,9 +608,10 @@ namespace BaliciListy
 
                         this.eanTextBox.Text = code;
                         this.infoLabel.Text = items.Rows[0]["vKod"].ToString() + "\n" + items.Rows[0]["vSText"].ToString() + "\n" + items.Rows[0]["vPozn"].ToString();
-                        // Pieces per carton are prefilled from the order line, but the totals
-                        // labels are not refreshed by this assignment.
+                        // Pieces per carton are prefilled from the order line, and the totals
+                        // follow.
                         this.ksKartTextBox.Text = items.Rows[0]["vVPrKusKarton"].ToString();
+                        this.recalc();
                         this._skz = Convert.ToInt32(items.Rows[0]["vRefSkz"]);
                         this.ksZbyvLabel.Text = this._mnozstvi.ToString();
                         this._refOBJpol = Convert.ToInt32(items.Rows[0]["vID"]);
@@ -651,6 +652,7 @@ namespace BaliciListy
         {
             ItemSelect itemEditNew = new ItemSelect(this._user, this._balList);
             itemEditNew.ShowDialog();
+            itemEditNew.Dispose();
 
             // The item dialog may change this list's items, so the remaining quantity of the
             // loaded line is reloaded afterwards.

@@ -269,6 +269,7 @@ namespace BaliciListy
                     {
                         ItemEdit itemEdit = new ItemEdit(_user, row);
                         itemEdit.ShowDialog();
+                        itemEdit.Dispose();
                         break;
                     }
                 }
@@ -283,6 +284,7 @@ namespace BaliciListy
             {
                 ItemEdit itemEdit = new ItemEdit(_user, _balListPol.Rows[listPolDataGrid.CurrentRowIndex]);
                 itemEdit.ShowDialog();
+                itemEdit.Dispose();
                 //Reload balList item
                 SqlParameter[] par = new SqlParameter[1];
                 par[0] = new SqlParameter();

@@ -27,12 +27,11 @@ namespace BaliciListy
 			if (sConn == null || sConn.State == ConnectionState.Closed)
 			{
 				ConfigInfo cfg = ConfigInfo.GetInstatnce();
-				// A blank user or password in the config falls back to built-in credentials.
-				// Server and catalog are used exactly as configured.
+				// Server, catalog, user and password are used exactly as configured.
 				string connString = "Data Source="+ cfg.Server
 										+ ";Initial Catalog="+ cfg.ConfigDatabase
-										+ ";User ID="+(string.IsNullOrEmpty(cfg.User)?"cyberelSQL":cfg.User)
-										+ ";Password="+ (string.IsNullOrEmpty(cfg.Password) ? "YOUR_DB_PASSWORD" : cfg.Password)
+										+ ";User ID="+ cfg.User
+										+ ";Password="+ cfg.Password
 										+ ";";
 				sConn = new SqlConnection(connString);
 				// Open throws if it fails, so true is returned only after a successful open or

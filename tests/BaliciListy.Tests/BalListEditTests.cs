@@ -39,6 +39,7 @@ namespace BaliciListy.Tests
             DataRow list = Ui.Sql("SELECT * FROM VTbBalListyView WHERE vCislo = @p0", number).Rows[0];
             Assert.Equal(order, list["vVPrCisloOBJ"]);
             Assert.Equal("Zasilka", list["vVPrListNazev"]);
+            Assert.Equal(DateTime.Today, list["vVPrDatum"]);
             Assert.Equal("Firma " + order, list["vVPrFirma"]);
             Assert.Equal("Hlavní 1", list["vVPrUlice"]);
             Assert.Equal(60.0, list["vVPrCena"]);
@@ -46,6 +47,28 @@ namespace BaliciListy.Tests
             Assert.Equal(7, list["vRefVPrVytvoril"]);
             string next = Series()["vCislo"].ToString();
             Assert.Equal((int.Parse(series["vCislo"].ToString()) + 1).ToString("D" + series["vCislo"].ToString().Length), next);
+        }
+
+        [Fact]
+        public void TwoNewListsOpenAtOnceGetTheirOwnNumbers()
+        {
+            string order = Ui.Unique("N");
+            Ui.Order(order, 100);
+            int first = int.Parse(Series()["vCislo"].ToString());
+            using (Ui ui = new Ui())
+            {
+                Form one = ui.Show(new BalListEdit(Ui.User, null));
+                Form two = ui.Show(new BalListEdit(Ui.User, null));
+                ui.Expect(f => f.Close(), f => f.Close());
+                foreach (Form form in new[] { one, two })
+                {
+                    Ui.Type(form, "objTextBox", order);
+                    Ui.Click(form, "saveBtn");
+                }
+            }
+            DataTable lists = Ui.Sql("SELECT vCislo FROM VTbBalListyView WHERE vVPrCisloOBJ = @p0 ORDER BY vID", order);
+            Assert.Equal(new[] { "BL" + first.ToString("D5"), "BL" + (first + 1).ToString("D5") }, lists.Rows.Cast<DataRow>().Select(r => r["vCislo"].ToString()));
+            Assert.Equal((first + 2).ToString("D5"), Series()["vCislo"]);
         }
 
         [Fact]

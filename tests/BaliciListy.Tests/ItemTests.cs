@@ -62,7 +62,7 @@ namespace BaliciListy.Tests
             using (Ui ui = new Ui())
             {
                 Form form = ui.Show(new ItemNew(Ui.User, list));
-                ui.Expect(ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"));
+                ui.Expect(ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"), ui.Reply("OK"));
                 Ui.Click(form, "insertBtn");
                 Ui.Type(form, "eanTextBox", ean);
                 Ui.Click(form, "eanOKBtn");
@@ -71,12 +71,16 @@ namespace BaliciListy.Tests
                 Ui.Get<ComboBox>(form, "typComboBox").SelectedIndex = 1;
                 Ui.Get<TextBox>(form, "boxOdTextBox").Text = "-1";
                 Ui.Click(form, "insertBtn");
+                Ui.Type(form, "boxOdTextBox", "\b");
+                Ui.Click(form, "insertBtn");
                 Ui.Type(form, "boxOdTextBox", "-5");
                 Ui.Type(form, "boxDoTextBox", "3");
                 Ui.Click(form, "insertBtn");
                 Ui.Type(form, "boxOdTextBox", "1");
                 Ui.Type(form, "ksKartTextBox", "0");
                 Ui.Click(form, "insertBtn");
+                Ui.Type(form, "ksKartTextBox", "\b");
+                Ui.Press(form, Keys.Enter);
                 Ui.Type(form, "boxDoTextBox", "9");
                 Ui.Type(form, "ksKartTextBox", "12");
                 Ui.Click(form, "insertBtn");
@@ -85,12 +89,37 @@ namespace BaliciListy.Tests
                     "Není načtena žádná položka!",
                     "Musíte vybrat typ položky!",
                     "Číslo boxu musí být kladné číslo!",
+                    "Číslo boxu musí být kladné číslo!",
                     "Číslo prvního boxu nesmí být větší než číslo druhého boxu!",
+                    "Počet kusů na karton musí být větší než 0!",
                     "Počet kusů na karton musí být větší než 0!",
                     "Celkový množství překračuje zbývající množství této položky objednávky! Položka balícího listu může obsahovat maximálně 100 ks!"
                 }, ui.Messages);
             }
             Assert.Equal(0, Ui.Items(list).Rows.Count);
+        }
+
+        [Fact]
+        public void ItemNewSavesTheScannedLineWithItsPrefilledTotals()
+        {
+            string order = Ui.Unique("I");
+            string ean = Ui.Order(order, 0);
+            Ui.Sql("INSERT INTO OBJpol (RefAg, RefSkz, Kod, SText, Pozn, Mnozstvi, MJ, MJKoef, VPrKusKarton) " +
+                   "SELECT RefAg, RefSkz, Kod, 'Šroub M6 balený', 'druhá', 50, 'bal', 10, 12 FROM OBJpol WHERE RefSkz = (SELECT ID FROM SKz WHERE EAN = @p0)", ean);
+            DataRow list = Ui.List(order);
+            using (Ui ui = new Ui())
+            {
+                Form form = ui.Show(new ItemNew(Ui.User, list));
+                Ui.Scans(ean);
+                Ui.Press(form, Keys.F8);
+                Assert.Equal("1", Ui.Text(form, "kartonuCelkemLabel"));
+                Assert.Equal("12", Ui.Text(form, "ksCelkemLabel"));
+                ui.Expect(ui.Reply("OK"));
+                Ui.Click(form, "insertBtn");
+            }
+            DataRow item = Ui.Items(list).Rows[0];
+            Assert.Equal(new object[] { "Šroub M6 balený", "druhá", "bal", 10.0, 1, 12 },
+                new[] { item["vVPrNazev"], item["vVPrPozn"], item["vVPrMJ"], item["vVPrMJkoef"], item["vVPrMnozKartonu"], item["vVPrMnozCelkem"] });
         }
 
         [Fact]
@@ -197,13 +226,15 @@ namespace BaliciListy.Tests
                 Form form = ui.Show(new ItemSelect(Ui.User, list));
                 ui.Expect(f =>
                 {
+                    Ui.Type(f, "boxDoTextBox", "\b");
+                    Ui.Click(f, "saveBtn");
                     Ui.Type(f, "boxDoTextBox", "7");
                     Ui.Press(f, Keys.Enter);
                     Ui.Press(f, Keys.Enter);
                     Ui.Press(f, Keys.Escape);
-                }, ui.Reply("OK"));
+                }, ui.Reply("OK"), ui.Reply("OK"));
                 Ui.Click(form, "editBtn");
-                Assert.Equal(new[] { "Celkový množství překračuje zbývající množství této položky objednávky! Položka balícího listu může obsahovat maximálně 76 ks!" }, ui.Messages);
+                Assert.Equal(new[] { "Číslo boxu musí být kladné číslo!", "Celkový množství překračuje zbývající množství této položky objednávky! Položka balícího listu může obsahovat maximálně 76 ks!" }, ui.Messages);
             }
             Assert.Equal(3, Ui.Items(list).Rows[0]["vVPrBoxDo"]);
         }

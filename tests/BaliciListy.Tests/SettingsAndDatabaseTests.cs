@@ -1,4 +1,7 @@
+using System;
 using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
 using Xunit;
 
 namespace BaliciListy.Tests
@@ -12,6 +15,34 @@ namespace BaliciListy.Tests
             Assert.Equal("BHIT", config.ConfigDatabase);
             Assert.Equal("BHIT", config.WorkDatabase);
             Assert.Equal("bhit", config.User);
+        }
+
+        [Fact]
+        public void SettingsAreReadAgainAfterAFailedLoadAndUsedAsTheyStand()
+        {
+            ConfigInfo config = ConfigInfo.GetInstatnce();
+            FieldInfo instance = typeof(ConfigInfo).GetField("_configInfo", BindingFlags.NonPublic | BindingFlags.Static);
+            string file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ConfigInfo).Assembly.CodeBase).LocalPath), "BHIT.config");
+            try
+            {
+                instance.SetValue(null, null);
+                File.Move(file, file + ".off");
+                Assert.ThrowsAny<IOException>(() => ConfigInfo.GetInstatnce());
+                File.Move(file + ".off", file);
+                Assert.Equal("bhit", ConfigInfo.GetInstatnce().User);
+
+                instance.SetValue(null, config);
+                config.User = "";
+                SqlHelper.Dispose();
+                try { SqlHelper.Connect(); } catch (SqlException) { }
+                Assert.Contains("User ID=;", SqlHelper.sConn.ConnectionString);
+            }
+            finally
+            {
+                instance.SetValue(null, config);
+                config.User = "bhit";
+                SqlHelper.Dispose();
+            }
         }
 
         [Fact]
