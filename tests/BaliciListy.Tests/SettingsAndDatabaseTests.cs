@@ -20,6 +20,7 @@ namespace BaliciListy.Tests
         [Fact]
         public void SettingsAreReadAgainAfterAFailedLoadAndUsedAsTheyStand()
         {
+            Ui.Sql("SELECT 1"); // the stand-in is started and the settings point at it
             ConfigInfo config = ConfigInfo.GetInstatnce();
             FieldInfo instance = typeof(ConfigInfo).GetField("_configInfo", BindingFlags.NonPublic | BindingFlags.Static);
             string file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ConfigInfo).Assembly.CodeBase).LocalPath), "BHIT.config");
@@ -34,7 +35,7 @@ namespace BaliciListy.Tests
                 instance.SetValue(null, config);
                 config.User = "";
                 SqlHelper.Dispose();
-                try { SqlHelper.Connect(); } catch (SqlException) { }
+                SqlHelper.Connect();
                 Assert.Contains("User ID=;", SqlHelper.sConn.ConnectionString);
             }
             finally
