@@ -100,7 +100,7 @@ namespace BaliciListy
             this.Name = "ObjSelect";
             this.Text = "ObjSelect";
             this.Load += new System.EventHandler(this.ObjSelect_Load);
-            this.KeyDown += new KeyEventHandler(this.BalListEdit_KeyDown);
+            this.KeyDown += new KeyEventHandler(this.ObjSelect_KeyDown);
             this.ResumeLayout(false);
         }
         #endregion
@@ -195,7 +195,7 @@ namespace BaliciListy
         /// <summary>
         /// Escape cancels without changing cisloObj. Enter selects the same way as Vybrat.
         /// </summary>
-        private void BalListEdit_KeyDown(object sender, KeyEventArgs e)
+        private void ObjSelect_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Escape)
             {
