@@ -206,7 +206,7 @@ namespace BaliciListy
             }
 
             string code;
-            if ((e.KeyValue == (int)Keys.F8) && objTextBox.Enabled && _scanner.StartScan(out code))
+            if (e.KeyCode == Keys.F8 && objTextBox.Enabled && _scanner.StartScan(out code))
                 barcodeReaded(code);
         }
 

@@ -523,11 +523,11 @@ namespace BaliciListy
         private void ItemNew_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             // KeyPreview is on, so these keys reach the form before the focused control.
-            if ((Keys)e.KeyCode == Keys.Escape)
+            if (e.KeyCode == Keys.Escape)
             {
                 this.Close();
             }
-            else if ((Keys)e.KeyCode == Keys.Enter)
+            else if (e.KeyCode == Keys.Enter)
             {
                 if (this.eanTextBox.Focused)
                 {
@@ -553,7 +553,7 @@ namespace BaliciListy
                     this.insertItem();
                 }
             }
-            else if (e.KeyValue == 119)
+            else if (e.KeyCode == Keys.F8)
             {
                 try
                 {

@@ -244,7 +244,7 @@ namespace BaliciListy
             {
                 selectBalListpol();
             }
-            else if (e.KeyValue == 119) //F8
+            else if (e.KeyCode == Keys.F8)
             {
                 string code;
                 // StartScan returns false when no code was read, and then nothing happens.
