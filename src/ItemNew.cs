@@ -650,9 +650,9 @@ namespace BaliciListy
 
         private void polozkyBtn_Click(object sender, System.EventArgs e)
         {
-            ItemSelect itemEditNew = new ItemSelect(this._user, this._balList);
-            itemEditNew.ShowDialog();
-            itemEditNew.Dispose();
+            ItemSelect itemSelect = new ItemSelect(this._user, this._balList);
+            itemSelect.ShowDialog();
+            itemSelect.Dispose();
 
             // The item dialog may change this list's items, so the remaining quantity of the
             // loaded line is reloaded afterwards.
