@@ -63,7 +63,7 @@ namespace BaliciListy
             //
             // listPolDataGrid
             //
-            this.listPolDataGrid.BackgroundColor = System.Drawing.Color.FromArgb(((int)(((byte)(128)))), ((int)(((byte)(128)))), ((int)(((byte)(128))))); ;
+            this.listPolDataGrid.BackgroundColor = System.Drawing.Color.FromArgb(((int)(((byte)(128)))), ((int)(((byte)(128)))), ((int)(((byte)(128)))));
             this.listPolDataGrid.GridLineColor = System.Drawing.Color.Transparent;
             this.listPolDataGrid.Location = new System.Drawing.Point(3, 28);
             this.listPolDataGrid.Name = "listPolDataGrid";

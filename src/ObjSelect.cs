@@ -57,7 +57,7 @@ namespace BaliciListy
             //
             // objDataGrid
             //
-            this.objDataGrid.BackgroundColor = System.Drawing.Color.FromArgb(((int)(((byte)(128)))), ((int)(((byte)(128)))), ((int)(((byte)(128))))); ;
+            this.objDataGrid.BackgroundColor = System.Drawing.Color.FromArgb(((int)(((byte)(128)))), ((int)(((byte)(128)))), ((int)(((byte)(128)))));
             this.objDataGrid.GridLineColor = System.Drawing.Color.Transparent;
             this.objDataGrid.Location = new System.Drawing.Point(3, 28);
             this.objDataGrid.Name = "objDataGrid";
