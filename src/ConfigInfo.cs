@@ -64,10 +64,10 @@ namespace BaliciListy
         }
 
         /// <summary>
-        /// GetInstatnce
+        /// GetInstance
         /// </summary>
         /// <returns>ConfigInfo</returns>
-        public static ConfigInfo GetInstatnce()
+        public static ConfigInfo GetInstance()
         {
             // Loaded once per process, so edits to the file apply only after a restart.
             if (_configInfo == null)

@@ -26,7 +26,7 @@ namespace BaliciListy
 			// connection is shared by every caller.
 			if (sConn == null || sConn.State == ConnectionState.Closed)
 			{
-				ConfigInfo cfg = ConfigInfo.GetInstatnce();
+				ConfigInfo cfg = ConfigInfo.GetInstance();
 				// Server, catalog, user and password are used exactly as configured.
 				string connString = "Data Source="+ cfg.Server
 										+ ";Initial Catalog="+ cfg.ConfigDatabase

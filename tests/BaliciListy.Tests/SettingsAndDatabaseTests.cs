@@ -11,7 +11,7 @@ namespace BaliciListy.Tests
         [Fact]
         public void SettingsAreReadFromBhitConfigBesideTheAssembly()
         {
-            ConfigInfo config = ConfigInfo.GetInstatnce();
+            ConfigInfo config = ConfigInfo.GetInstance();
             Assert.Equal("BHIT", config.ConfigDatabase);
             Assert.Equal("BHIT", config.WorkDatabase);
             Assert.Equal("bhit", config.User);
@@ -21,16 +21,16 @@ namespace BaliciListy.Tests
         public void SettingsAreReadAgainAfterAFailedLoadAndUsedAsTheyStand()
         {
             Ui.Sql("SELECT 1"); // the stand-in is started and the settings point at it
-            ConfigInfo config = ConfigInfo.GetInstatnce();
+            ConfigInfo config = ConfigInfo.GetInstance();
             FieldInfo instance = typeof(ConfigInfo).GetField("_configInfo", BindingFlags.NonPublic | BindingFlags.Static);
             string file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ConfigInfo).Assembly.CodeBase).LocalPath), "BHIT.config");
             try
             {
                 instance.SetValue(null, null);
                 File.Move(file, file + ".off");
-                Assert.ThrowsAny<IOException>(() => ConfigInfo.GetInstatnce());
+                Assert.ThrowsAny<IOException>(() => ConfigInfo.GetInstance());
                 File.Move(file + ".off", file);
-                Assert.Equal("bhit", ConfigInfo.GetInstatnce().User);
+                Assert.Equal("bhit", ConfigInfo.GetInstance().User);
 
                 instance.SetValue(null, config);
                 config.User = "";

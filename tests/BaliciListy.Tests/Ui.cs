@@ -35,7 +35,7 @@ namespace BaliciListy.Tests
         {
             TdsServer server = new TdsServer(0, Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db"));
             server.Start();
-            ConfigInfo.GetInstatnce().Server = "127.0.0.1," + server.Port;
+            ConfigInfo.GetInstance().Server = "127.0.0.1," + server.Port;
         }
 
         public Ui()
